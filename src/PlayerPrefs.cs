@@ -108,7 +108,7 @@ namespace Moana
         /// <summary>
         /// Deletes the underlying PlayerPrefs entry.
         /// </summary>
-        public void Delete()
+        public virtual void Delete()
         {
             PlayerPrefs.DeleteKey(key);
         }
@@ -239,8 +239,8 @@ namespace Moana
         
         public override IList<T> GetValue(IList<T> defaultValue = null)
         {
-            // With the cache enabled, storage is parsed only once; later reads return the cache
-            // without checking whether the key still exists.
+            // With the cache enabled, storage is parsed once until Delete; later reads return the
+            // cache without checking whether the key still exists.
             if (useCache && initialized) { return cache; }
             // A missing key returns defaultValue, which is null unless given, and leaves
             // initialized false so the next read checks storage again.
@@ -253,8 +253,12 @@ namespace Moana
 
         protected override void SetPrefsValue(IList<T> value)
         {
-            cache.Clear();
-            cache.AddRange(value);
+            // The value may be the cache itself, handed out by GetValue; it is then kept as it is.
+            if (value != cache)
+            {
+                cache.Clear();
+                cache.AddRange(value);
+            }
             initialized = true;
 
             // An empty list deletes the key instead of storing an empty string, so HasValue
@@ -284,6 +288,15 @@ namespace Moana
             // Always reports a difference, so SetValue on a list writes and returns true on every
             // call.
             return false;
+        }
+
+        /// <summary>
+        /// Deletes the underlying PlayerPrefs entry and forgets the parsed items.
+        /// </summary>
+        public override void Delete()
+        {
+            base.Delete();
+            initialized = false;
         }
 
     }
@@ -321,8 +334,12 @@ namespace Moana
         /// </summary>
         public void SetValue(ICollection<T> collection)
         {
-            cache.Clear();
-            cache.UnionWith(collection);
+            // The collection may be the cache itself, handed out by GetValue; it is then kept.
+            if (collection != cache)
+            {
+                cache.Clear();
+                cache.UnionWith(collection);
+            }
             initialized = true;
             // An empty collection deletes the key, matching the list behaviour.
             if (cache.Count <= 0)
@@ -357,8 +374,19 @@ namespace Moana
         protected override bool AreEqual(HashSet<T> x, HashSet<T> y)
         {
             // Compares membership only, so the same items in a different order, or with
-            // duplicates, count as equal.
-            return x.SetEquals(y);
+            // duplicates, count as equal. The cache compared with itself may have been changed by
+            // its caller, so it counts as different.
+            return x != y && x.SetEquals(y);
+        }
+
+        /// <summary>
+        /// Deletes the underlying PlayerPrefs entry and empties the cached set.
+        /// </summary>
+        public override void Delete()
+        {
+            base.Delete();
+            cache.Clear();
+            initialized = false;
         }
 
     }

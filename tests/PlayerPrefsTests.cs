@@ -74,6 +74,10 @@ namespace Moana.Tests
             Assert.Equal("3;7;9", new PlayerPrefsString("list.first").Value);
             Assert.Equal("1;2;3;4;5;6;7;8;9;10", new PlayerPrefsString("list.second").Value);
             Assert.Equal(Enumerable.Range(1, 10), new PlayerPrefsListInt32("list.second").Value);
+            IList<int> items = first.Value;
+            items.Add(11);
+            first.Value = items;
+            Assert.Equal("3;7;9;11", new PlayerPrefsString("list.first").Value);
         }
 
         [Fact]
@@ -120,6 +124,10 @@ namespace Moana.Tests
             Assert.Equal(before, SaveFile());
             Assert.Equal(2, new PlayerPrefsString("set").Value.Split(';').Length);
             Assert.True(new PlayerPrefsSetInt32("set").Value.SetEquals(new[] { n, n + 1 }));
+            HashSet<int> items = set.Value;
+            items.Add(n + 2);
+            set.SetValue(items);
+            Assert.Equal(3, new PlayerPrefsString("set").Value.Split(';').Length);
         }
 
         [Fact]
@@ -148,6 +156,10 @@ namespace Moana.Tests
             PlayerPrefs<HashSet<int>> set = new PlayerPrefsSetInt32(Fresh("change.set"));
             Assert.True(set.SetValue(new HashSet<int> { 1, 2 }));
             Assert.False(set.SetValue(new HashSet<int> { 2, 1 }));
+            HashSet<int> items = set.Value;
+            items.Add(3);
+            Assert.True(set.SetValue(items));
+            Assert.Equal(3, new PlayerPrefsSetInt32("change.set").Value.Count);
 
             PlayerPrefsListInt32 list = new PlayerPrefsListInt32(Fresh("change.list"));
             Assert.True(list.SetValue(new[] { 1 }));
@@ -163,6 +175,15 @@ namespace Moana.Tests
             Assert.True(entry.HasValue);
             entry.Delete();
             Assert.False(entry.HasValue);
+
+            PlayerPrefsListInt32 list = new PlayerPrefsListInt32(Fresh("delete.list"));
+            list.Value = new[] { 1 };
+            list.Delete();
+            Assert.Null(list.Value);
+            PlayerPrefsSetInt32 set = new PlayerPrefsSetInt32(Fresh("delete.set"));
+            set.Value = new HashSet<int> { 1 };
+            set.Delete();
+            Assert.Empty(set.Value);
         }
 
         [Fact]
