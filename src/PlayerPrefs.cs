@@ -115,12 +115,12 @@ namespace Moana
         /// <summary>
         /// Allows instances of this class to be implicitly converted to the wrapped inner type.
         /// </summary>
-        /// <param name="instnace"></param>
-        public static implicit operator T(PlayerPrefs<T> instnace)
+        /// <param name="instance"></param>
+        public static implicit operator T(PlayerPrefs<T> instance)
         {
             // A null wrapper converts to default(T) instead of throwing, so reading an unassigned
             // field yields 0 or null.
-            return instnace != null ? instnace.Value : default(T);
+            return instance != null ? instance.Value : default(T);
         }
     }
 
