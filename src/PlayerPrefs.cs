@@ -96,8 +96,7 @@ namespace Moana
             // written, even when the new value equals the type default.
             if (PlayerPrefs.HasKey(key))
             {
-                T cache = GetValue();
-                if (AreEqual(cache, value)) { return false; }
+                if (AreEqual(GetValue(), value)) { return false; }
             }
             SetPrefsValue(value);
             if (autosave) { PlayerPrefs.Save(); }
