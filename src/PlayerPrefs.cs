@@ -9,7 +9,6 @@
  */
 using System;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 using TSG;
 using TSG.Collections;
 using TSG.IO;
@@ -66,7 +65,7 @@ namespace Moana
         /// </summary>
         /// <param name="defaultValue">Defaults to default(T).</param>
         /// <returns>The value stored by the underlying PlayerPrefs entry.</returns>
-        public abstract T GetValue([Optional] T defaultValue);
+        public abstract T GetValue(T defaultValue = default(T));
         /// <summary>
         /// Assigns a new specified value to the underlying PlayerPrefs entry.
         /// </summary>
